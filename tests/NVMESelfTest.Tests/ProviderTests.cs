@@ -32,6 +32,8 @@ namespace NVMESelfTest.Tests
         {
             Directory.CreateDirectory(_folder);
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(_folder, "events"));
+            Environment.SetEnvironmentVariable("WMI_STANDIN_FILE", Path.Combine(Bin, "wmi.json"));
+            Environment.SetEnvironmentVariable("NVME_STANDIN_FILE", Path.Combine(Bin, "drives.txt"));
             Log.Clear();
         }
 
@@ -47,6 +49,33 @@ namespace NVMESelfTest.Tests
         {
             provider.ProviderDataSourceFolder = Path.Combine(_folder, "NVMESelfTest");
             provider.CollectNewDataClasses(new ProviderStateFile(Path.Combine(_folder, "state.json")), this);
+        }
+
+        private static List<NVMESelfTestDataClass> CollectFromStandInLibrary()
+        {
+            MethodInfo collect = typeof(NVMESelfTestProvider).GetMethod("GetNVMESelfData", BindingFlags.NonPublic | BindingFlags.Instance, null,
+                new[] { typeof(string).MakeByRefType(), typeof(string) }, null);
+            return (List<NVMESelfTestDataClass>)collect.Invoke(new NVMESelfTestProvider(), new object[] { null, Path.Combine(Bin, "NVME", "x64", "NVMEHealthInfox64.dll") });
+        }
+
+        private static NVMESelfTestDataClass Entry(string operation, int powerOnHour, int result, int? segment, int validDiagnostic, int? statusCode, int? statusCodeType, string failingLBA)
+        {
+            return new NVMESelfTestDataClass
+            {
+                DriveSN = "S4EWNX0R123456", TestOperation = operation, PowerOnHour = powerOnHour, Result = result, Segment = segment, ValidDiagnostic = validDiagnostic,
+                StatusCode = statusCode, StatusCodeType = statusCodeType, FailingLBA = failingLBA, NSID = "1"
+            };
+        }
+
+        [Fact]
+        public void CollectsTheEntriesOfTheDrivesAboveTheMinimumSpecVersion()
+        {
+            Assert.Equal(new[]
+            {
+                Entry("Short", 1200, 0, null, 0, 0, 0, null),
+                Entry("Extended", 1100, 7, 2, 1, 2, 0, "4096"),
+                Entry("Short", 900, 0, null, 0, null, null, "0")
+            }, CollectFromStandInLibrary());
         }
 
         [Fact]
@@ -70,6 +99,39 @@ namespace NVMESelfTest.Tests
         {
             Run(new ListedProvider());
             Assert.Contains("Error while fetching NVME Data: no self-test log", EventLogged);
+        }
+
+        [Fact]
+        public void BelowWindows10NothingIsCollected()
+        {
+            string wmi = Path.Combine(_folder, "wmi.json");
+            File.WriteAllText(wmi, "{'Win32_OperatingSystem': [{'Version': '6.1.7601'}]}");
+            Environment.SetEnvironmentVariable("WMI_STANDIN_FILE", wmi);
+            Run(new NVMESelfTestProvider());
+            Assert.Contains("Device has lower version than Windows 10", Logged);
+            Assert.Empty(_uploaded);
+        }
+
+        [Fact]
+        public void WithoutTheLibraryNothingIsCollected()
+        {
+            Run(new NVMESelfTestProvider());
+            Assert.Contains("No Folder found at path", Logged);
+
+            Directory.CreateDirectory(Path.Combine(_folder, "NVME", "x64"));
+            Run(new NVMESelfTestProvider());
+            Assert.Contains(@"No \NVMEHealthInfox64.dll found", Logged);
+            Assert.Empty(_uploaded);
+        }
+
+        [Fact]
+        public void AnUnsignedLibraryIsRefused()
+        {
+            Directory.CreateDirectory(Path.Combine(_folder, "NVME", "x64"));
+            File.Copy(Path.Combine(Bin, "NVME", "x64", "NVMEHealthInfox64.dll"), Path.Combine(_folder, "NVME", "x64", "NVMEHealthInfox64.dll"));
+            Run(new NVMESelfTestProvider());
+            Assert.Contains("NVMEHealthInfox64.dll is not Signned", EventLogged);
+            Assert.Empty(_uploaded);
         }
 
         private class ListedProvider : NVMESelfTestProvider

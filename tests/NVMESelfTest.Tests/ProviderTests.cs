@@ -68,7 +68,7 @@ namespace NVMESelfTest.Tests
         }
 
         [Fact]
-        public void CollectsTheEntriesOfTheDrivesAboveTheMinimumSpecVersion()
+        public void CollectsTheEntriesOfTheDrivesAtTheMinimumSpecVersion()
         {
             Assert.Equal(new[]
             {
@@ -76,6 +76,11 @@ namespace NVMESelfTest.Tests
                 Entry("Extended", 1100, 7, 2, 1, 2, 0, "4096"),
                 Entry("Short", 900, 0, null, 0, null, null, "0")
             }, CollectFromStandInLibrary());
+
+            string drives = Path.Combine(_folder, "drives.txt");
+            File.WriteAllText(drives, @"\\.\PHYSICALDRIVE0|S4EWNX0R123456|1.3|10|0|0|0|0|0|Short|0|1");
+            Environment.SetEnvironmentVariable("NVME_STANDIN_FILE", drives);
+            Assert.Single(CollectFromStandInLibrary());
         }
 
         [Fact]

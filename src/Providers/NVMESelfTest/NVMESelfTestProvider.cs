@@ -280,7 +280,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
                     {
                         // Version.Parse throws on text it cannot read; that exception is not
                         // caught in this method and ends collection for all drives.
-                        Version driveVersion = Version.Parse(nvmeHealth.NVMESpecVersion);
+                        Version driveVersion = Version.Parse(ParseVersion(nvmeHealth.NVMESpecVersion));
                         // Compared with the configured value, not with the string the library may
                         // have written back.
                         Version minVersion = Version.Parse(_minVersion);

@@ -288,7 +288,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
                         if (driveVersion.CompareTo(minVersion) > 0 || minVersion.Equals(driveVersion))
                         {
                             //Get only those who are in use and discard empty either default error count
-                            nVMESelfTestToUploadList = nvmeHealth.SelfTestData.ToList().Where(p => p.IsEntryUsed == 1).ToList();
+                            nVMESelfTestToUploadList = nvmeHealth.SelfTestData.Where(p => p.IsEntryUsed == 1).ToList();
                             // 20 is the fixed array length marshaled from the library.
                             LOG.Debug("Valid entries received (out of 20): " + nVMESelfTestToUploadList.Count.ToString());
                             if (nVMESelfTestToUploadList != null && nVMESelfTestToUploadList.Count > 0)
@@ -299,7 +299,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
                                     nvmeDataClass.DriveSN = nvmeHealth.SN;
                                     // Local time at collection; it is not part of equality.
                                     nvmeDataClass.DateTime = DateTime.Now;
-                                    nvmeDataClass.TestOperation = Convert.ToString(nvmeDriveData.TestOperation);
+                                    nvmeDataClass.TestOperation = nvmeDriveData.TestOperation;
                                     nvmeDataClass.PowerOnHour = nvmeDriveData.PowerOnHourST;
                                     nvmeDataClass.Result = nvmeDriveData.Result;
                                     // Any other Result leaves Segment null even if the library
@@ -311,8 +311,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
                                     nvmeDataClass.StatusCodeType = (nvmeDriveData.StatusCodeType >= 0 ? (int?)nvmeDriveData.StatusCodeType : null);
                                     // Empty strings become null; the marshaled text field holds at
                                     // most 15 characters plus its terminator.
-                                    nvmeDataClass.FailingLBA = (Convert.ToString(nvmeDriveData.FailingLBA) != "" ? Convert.ToString(nvmeDriveData.FailingLBA) : null);
-                                    nvmeDataClass.NSID = (Convert.ToString(nvmeDriveData.NSID) != "" ? Convert.ToString(nvmeDriveData.NSID) : null);
+                                    nvmeDataClass.FailingLBA = (nvmeDriveData.FailingLBA != "" ? nvmeDriveData.FailingLBA : null);
+                                    nvmeDataClass.NSID = (nvmeDriveData.NSID != "" ? nvmeDriveData.NSID : null);
                                     tempNVMESelfTestDataClassList.Add(nvmeDataClass);
                                 }
                             }
@@ -398,7 +398,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
                 if (string.IsNullOrEmpty(nvmeHealthInfoDll))
                 {
                     // Dll not found. No need to check further.
-                    return nvmeDataClass; ;
+                    return nvmeDataClass;
                 }
 
                 //Check whether dll is Signed or not

@@ -117,26 +117,26 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
         {
             get
             {
-                string str = string.Empty;
+                string osVersion = string.Empty;
                 //WMI query to get the OS
                 var result = new ProviderDataQuery("SELECT Version FROM Win32_OperatingSystem");
                 // Only the last row's Version is kept; with no rows the string stays empty and
                 // fails the match below.
                 while (result.MoveNext())
                 {
-                    str = result.ReadString("Version");
+                    osVersion = result.ReadString("Version");
                 }
 
                 //Get the regular expression pattern        
                 Regex re = new Regex(@"[1][0-9][.]");
                 // The pattern matches a 1, one digit and a dot anywhere in the text, e.g.
                 // "10.0.19045" matches through "10.".
-                if(re.Match(str).Success)
+                if(re.Match(osVersion).Success)
                 {
-                    LOG.Debug(string.Format("Device OS OSDescription \"{0}\"", str));
+                    LOG.Debug(string.Format("Device OS OSDescription \"{0}\"", osVersion));
                     return true;
                 }
-                LOG.Debug(string.Format("Device OS OSDescription \"{0}\"", str));
+                LOG.Debug(string.Format("Device OS OSDescription \"{0}\"", osVersion));
                 return false;
             }
         }
@@ -188,9 +188,9 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
             }
             catch (Exception ex)
             {
-                var m_errorString = "Error while fetching " + dllToLoad + dllName + " Path : " + ex.Message;
-                LOG.Error(m_errorString, ex);
-                EventLogUtils.WriteEntryInEvents(m_errorString, EventLogEntryType.Warning, WindowsEventCodes.EventInfoNVME);
+                var errorString = "Error while fetching " + dllToLoad + dllName + " Path : " + ex.Message;
+                LOG.Error(errorString, ex);
+                EventLogUtils.WriteEntryInEvents(errorString, EventLogEntryType.Warning, WindowsEventCodes.EventInfoNVME);
             }
             // Empty means the file was not found or the lookup failed; the caller stops on empty.
             return nvmeHealthInfoDllPath;
@@ -251,14 +251,14 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
         private List<NVMESelfTestDataClass> GetNVMESelfData(out string errorValue, string nvmeHealthInfoDllPath)
         {
             NVMESelfTestDataClass nvmeDataClass = null;
-            List<NVMESelfTestHealth> nVMESelfTestToUploadList = new List<NVMESelfTestHealth>();
-            List<NVMESelfTestDataClass> tempNVMESelfTestDataClassList = new List<NVMESelfTestDataClass>();
+            List<NVMESelfTestHealth> nvmeSelfTestToUploadList = new List<NVMESelfTestHealth>();
+            List<NVMESelfTestDataClass> nvmeSelfTestDataClassList = new List<NVMESelfTestDataClass>();
 
             errorValue = string.Empty;
-            string m_errorString = string.Empty;
+            string driveError = string.Empty;
             // Shared across all drives by ref, so a value the library writes back is what the next
             // drive receives.
-            string m_minVersionString = _minVersion;
+            string minVersionString = _minVersion;
 
             //WMI query to get the Name property
             var result = new ProviderDataQuery("select * from Win32_DiskDrive");
@@ -272,9 +272,9 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
 
                 if (!string.IsNullOrWhiteSpace(nvmeDriveName))
                 {
-                    NVMESelfTestHealthData nvmeHealth = GetNVMESelfDriverData(nvmeDriveName, out m_errorString,ref m_minVersionString, nvmeHealthInfoDllPath);
+                    NVMESelfTestHealthData nvmeHealth = GetNVMESelfDriverData(nvmeDriveName, out driveError,ref minVersionString, nvmeHealthInfoDllPath);
                     // Errors from all drives are appended with no separator.
-                    errorValue += m_errorString;
+                    errorValue += driveError;
 
                     if (Convert.ToBoolean(nvmeHealth.DRIVEFOUND))
                     {
@@ -288,12 +288,12 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
                         if (driveVersion.CompareTo(minVersion) > 0 || minVersion.Equals(driveVersion))
                         {
                             //Get only those who are in use and discard empty either default error count
-                            nVMESelfTestToUploadList = nvmeHealth.SelfTestData.Where(p => p.IsEntryUsed == 1).ToList();
+                            nvmeSelfTestToUploadList = nvmeHealth.SelfTestData.Where(p => p.IsEntryUsed == 1).ToList();
                             // 20 is the fixed array length marshaled from the library.
-                            LOG.Debug("Valid entries received (out of 20): " + nVMESelfTestToUploadList.Count.ToString());
-                            if (nVMESelfTestToUploadList != null && nVMESelfTestToUploadList.Count > 0)
+                            LOG.Debug("Valid entries received (out of 20): " + nvmeSelfTestToUploadList.Count.ToString());
+                            if (nvmeSelfTestToUploadList != null && nvmeSelfTestToUploadList.Count > 0)
                             {
-                                foreach (var nvmeDriveData in nVMESelfTestToUploadList)
+                                foreach (var nvmeDriveData in nvmeSelfTestToUploadList)
                                 {
                                     nvmeDataClass = new NVMESelfTestDataClass();
                                     nvmeDataClass.DriveSN = nvmeHealth.SN;
@@ -313,15 +313,15 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
                                     // most 15 characters plus its terminator.
                                     nvmeDataClass.FailingLBA = (nvmeDriveData.FailingLBA != "" ? nvmeDriveData.FailingLBA : null);
                                     nvmeDataClass.NSID = (nvmeDriveData.NSID != "" ? nvmeDriveData.NSID : null);
-                                    tempNVMESelfTestDataClassList.Add(nvmeDataClass);
+                                    nvmeSelfTestDataClassList.Add(nvmeDataClass);
                                 }
                             }
                             else
                             {
                                 // Logged once for each qualifying drive that has no used entries.
-                                var tempString = "No NVME Data found.";
-                                EventLogUtils.WriteEntryInEvents(tempString, EventLogEntryType.Warning, WindowsEventCodes.NoDataFoundNVME);
-                                LOG.Info(tempString);
+                                var message = "No NVME Data found.";
+                                EventLogUtils.WriteEntryInEvents(message, EventLogEntryType.Warning, WindowsEventCodes.NoDataFoundNVME);
+                                LOG.Info(message);
                             }
                         }
                         else
@@ -335,7 +335,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
                     }
                 }
             }
-            return tempNVMESelfTestDataClassList;
+            return nvmeSelfTestDataClassList;
         }
 
         /// <summary>
@@ -388,7 +388,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
         protected virtual List<NVMESelfTestDataClass> GetNVMESelfData()
         {          
             // Every early exit returns null, never an empty list; the caller checks for both.
-            List<NVMESelfTestDataClass> nvmeDataClass = null;
+            List<NVMESelfTestDataClass> nvmeDataClasses = null;
 
             //Check the version of Windows 10
             if (IsOsWindows10OrHigher)
@@ -398,29 +398,29 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
                 if (string.IsNullOrEmpty(nvmeHealthInfoDll))
                 {
                     // Dll not found. No need to check further.
-                    return nvmeDataClass;
+                    return nvmeDataClasses;
                 }
 
                 //Check whether dll is Signed or not
                 if (!ExecutableIsSigned(nvmeHealthInfoDll))
                 {
-                    return nvmeDataClass;
+                    return nvmeDataClasses;
                 }
                
-                string m_errorString;
-                nvmeDataClass = GetNVMESelfData(out m_errorString, nvmeHealthInfoDll);
+                string errorString;
+                nvmeDataClasses = GetNVMESelfData(out errorString, nvmeHealthInfoDll);
               
                 // Library errors only go to the log; they do not stop the entries already
                 // collected from being returned.
-                if (!string.IsNullOrWhiteSpace(m_errorString))
-                    LOG.Warn(m_errorString);
+                if (!string.IsNullOrWhiteSpace(errorString))
+                    LOG.Warn(errorString);
                
-                return nvmeDataClass;
+                return nvmeDataClasses;
             }
             else
             {
                 LOG.Debug("Device has lower version than Windows 10");
-                return nvmeDataClass;
+                return nvmeDataClasses;
             }           
         }
         #endregion
@@ -439,19 +439,19 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.NVMESelfTest
             // caller.
             try
             {
-                var nvmeDataClass = GetNVMESelfData();              
+                var nvmeDataClasses = GetNVMESelfData();              
                 // Null or empty means nothing to upload, so CollectOnlyNewDataclasses is not
                 // called.
-                if (nvmeDataClass != null && nvmeDataClass.Count > 0)
+                if (nvmeDataClasses != null && nvmeDataClasses.Count > 0)
                 {
-                    CollectOnlyNewDataclasses(nvmeDataClass, providerStateFile, dataClassCollector);
+                    CollectOnlyNewDataclasses(nvmeDataClasses, providerStateFile, dataClassCollector);
                 }                
             }
             catch (Exception exp)
             {
-                var m_LastError = "Error while fetching NVME Data: " + exp.Message;
-                LOG.Error(m_LastError, exp);
-                EventLogUtils.WriteEntryInEvents(m_LastError, EventLogEntryType.Warning, WindowsEventCodes.EventInfoNVME);
+                var lastError = "Error while fetching NVME Data: " + exp.Message;
+                LOG.Error(lastError, exp);
+                EventLogUtils.WriteEntryInEvents(lastError, EventLogEntryType.Warning, WindowsEventCodes.EventInfoNVME);
             }
         }
 
